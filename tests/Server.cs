@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using KGnTrecaBD;
+using Xunit;
+
+/// <summary>Runs the stand-in server from stubs/ under Mono on a free localhost port, user ana:secret.</summary>
+public sealed class Server : IDisposable
+{
+    public readonly int Port = FreePort();
+    readonly List<string> log = new List<string>();
+    Process process;
+
+    public Server()
+    {
+        Start();
+    }
+
+    public static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    public void Start()
+    {
+        lock (log)
+            log.Clear();
+        var testBin = new DirectoryInfo(AppContext.BaseDirectory);
+        string exe = Path.Combine(testBin.Parent.Parent.Parent.Parent.FullName, "stubs/KGnTrecaServer/bin", testBin.Parent.Name, "net48/KGnTrecaServer.exe");
+        process = Process.Start(new ProcessStartInfo("mono", exe + " " + Port + " ana:secret") { RedirectStandardOutput = true });
+        process.OutputDataReceived += (sender, line) => { lock (log) log.Add(line.Data); };
+        process.BeginOutputReadLine();
+        WaitFor("Listening on");
+    }
+
+    public void Stop()
+    {
+        process.Kill();
+        process.WaitForExit();
+    }
+
+    /// <summary>Waits for a line of the server's call log that holds text.</summary>
+    public void WaitFor(string text)
+    {
+        for (int i = 0; i < 100; i++)
+        {
+            lock (log)
+                if (log.Exists(line => line != null && line.Contains(text)))
+                    return;
+            Thread.Sleep(100);
+        }
+        Assert.Fail("The server did not log " + text);
+    }
+
+    public KGnTreca Client()
+    {
+        var client = new KGnTreca();
+        client.Set_Appserver("localhost:" + Port, "KGnTreca");
+        return client;
+    }
+
+    public KGnTreca LoggedIn()
+    {
+        KGnTreca client = Client();
+        Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secret" }, out _, out _));
+        return client;
+    }
+
+    public void Dispose()
+    {
+        Stop();
+    }
+}
