@@ -73,9 +73,9 @@ namespace KGnTrecaBD
 
         #region MIDAS
         /// <summary>
-        /// Retries once after reconnecting on connection loss or timeout. The retry sits inside a
-        /// catch clause, so a failure during it escapes as a raw WCF exception rather than a
-        /// COMException.
+        /// Retries once after reconnecting on connection loss. A timeout is reported, not retried,
+        /// as the server may already have applied the delta. The retry sits inside a catch clause,
+        /// so a failure during it escapes as a raw WCF exception rather than a COMException.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -112,18 +112,9 @@ namespace KGnTrecaBD
                     return retryResult;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object retryResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (retryResult == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return retryResult;
-                }
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -584,14 +575,9 @@ namespace KGnTrecaBD
                 pDataOUT = dataOut;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object[] param = (object[])pDataIN;
-                object[] dataOut;
-                int result = com.EjecutarSQL(param, out dataOut, out pStError);
-                pDataOUT = (object[])dataOut;
-                return result;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception exc)
             {

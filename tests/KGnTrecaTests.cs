@@ -48,11 +48,14 @@ public class KGnTrecaTests : IClassFixture<Server>
         result = client.AS_ApplyUpdates("Records", new object[] { "not a row" }, -1, out errorCount, ref ownerData);
         Assert.Equal(new object[] { "not a row" }, result);
         Assert.Equal(1, errorCount);
+        // A timeout after the server applied the delta is reported, not sent again.
+        using (KGnTreca stalled = server.Stalled())
+            Assert.EndsWith(ServerRestartTests.LogInAgain, Assert.Throws<COMException>(() => stalled.AS_ApplyUpdates("Records", new object[] { new object[] { 3, "c" } }, -1, out _, ref ownerData)).Message);
 
         object parameters = DBNull.Value;
         object records = client.AS_GetRecords("Records", -1, out int recsOut, 0, null, ref parameters, ref ownerData);
-        Assert.Equal(new object[] { new object[] { 1, "a" }, new object[] { 2, "b" } }, records);
-        Assert.Equal(2, recsOut);
+        Assert.Equal(new object[] { new object[] { 1, "a" }, new object[] { 2, "b" }, new object[] { 3, "c" } }, records);
+        Assert.Equal(3, recsOut);
         Assert.Equal("", parameters);
     }
 
@@ -120,6 +123,9 @@ public class KGnTrecaTests : IClassFixture<Server>
         Assert.Equal("", error);
         Assert.Equal(1, client.EjecutarSQL(new object[] { " " }, out _, out error));
         Assert.Equal("The SQL statement is blank", error);
+        // A timeout after the server ran the statement is reported, not run again.
+        using KGnTreca stalled = server.Stalled();
+        Assert.EndsWith(ServerRestartTests.LogInAgain, Assert.Throws<COMException>(() => stalled.EjecutarSQL(new object[] { "insert" }, out _, out _)).Message);
     }
 
     [Fact]
@@ -148,7 +154,7 @@ public class KGnTrecaTests : IClassFixture<Server>
 
 public class ServerRestartTests
 {
-    const string LogInAgain = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+    public const string LogInAgain = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
     [Fact]
     public void ReconnectRebuildsTheChannelAndReplaysTheLogin()

@@ -4,7 +4,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceModel;
 using System.Threading;
+using System.Threading.Tasks;
 using KGnTrecaBD;
 using Xunit;
 
@@ -74,8 +77,65 @@ public sealed class Server : IDisposable
         return client;
     }
 
+    /// <summary>
+    /// A logged-in client whose channel runs through a Relay that then holds back the server's
+    /// replies, with a one-second call timeout: each call times out after the server did its work.
+    /// </summary>
+    public KGnTreca Stalled()
+    {
+        var relay = new Relay(Port);
+        var client = new KGnTreca();
+        client.Set_Appserver("localhost:" + relay.Port, "KGnTreca");
+        Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secret" }, out _, out _));
+        var channel = (IContextChannel)typeof(KGnTreca).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+        channel.OperationTimeout = TimeSpan.FromSeconds(1);
+        relay.Stall();
+        return client;
+    }
+
     public void Dispose()
     {
         Stop();
+    }
+}
+
+/// <summary>
+/// Relays localhost connections to the server. After Stall, the server's replies on the
+/// connections open then are held back, as on a network that stops answering.
+/// </summary>
+public sealed class Relay
+{
+    public readonly int Port = Server.FreePort();
+    int connections, stalled;
+
+    public Relay(int serverPort)
+    {
+        var listener = new TcpListener(IPAddress.Loopback, Port);
+        listener.Start();
+        Task.Run(async () =>
+        {
+            while (true)
+            {
+                TcpClient client = await listener.AcceptTcpClientAsync();
+                var server = new TcpClient("localhost", serverPort);
+                _ = client.GetStream().CopyToAsync(server.GetStream()).ContinueWith(copy => server.Close());
+                _ = Replies(server.GetStream(), client.GetStream(), ++connections);
+            }
+        });
+    }
+
+    async Task Replies(NetworkStream from, NetworkStream to, int connection)
+    {
+        byte[] buffer = new byte[65536];
+        int read;
+        while ((read = await from.ReadAsync(buffer)) > 0)
+            if (connection > stalled)
+                await to.WriteAsync(buffer.AsMemory(0, read));
+        to.Close();
+    }
+
+    public void Stall()
+    {
+        stalled = connections;
     }
 }

@@ -248,6 +248,10 @@ namespace KGnTrecaServer
             }
             host.Description.Behaviors.Add(new FaultBehavior());
             host.Open();
+            // Also answers messages addressed to another host or port, as a relay in front of it sends.
+            foreach (ChannelDispatcher dispatcher in host.ChannelDispatchers)
+                foreach (EndpointDispatcher endpointDispatcher in dispatcher.Endpoints)
+                    endpointDispatcher.AddressFilter = new MatchAllMessageFilter();
             Console.WriteLine("Listening on " + endpoint.Address);
             Thread.Sleep(Timeout.Infinite);
         }
