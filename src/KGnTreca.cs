@@ -61,13 +61,15 @@ namespace KGnTrecaBD
 
         /// <summary>
         /// Must be called before any other member; until then com is null. The old channel is
-        /// replaced without being closed.
+        /// aborted and replaced.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnTrecaWCF>(valueA, valueB).Channel;
         }
 
