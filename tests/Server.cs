@@ -63,16 +63,17 @@ public sealed class Server : IDisposable
         Assert.Fail("The server did not log " + text);
     }
 
-    public KGnTreca Client()
+    /// <summary>A client of the server, or of whatever listens on port in front of it.</summary>
+    public KGnTreca Client(int? port = null)
     {
         var client = new KGnTreca();
-        client.Set_Appserver("localhost:" + Port, "KGnTreca");
+        client.Set_Appserver("localhost:" + (port ?? Port), "KGnTreca");
         return client;
     }
 
-    public KGnTreca LoggedIn()
+    public KGnTreca LoggedIn(int? port = null)
     {
-        KGnTreca client = Client();
+        KGnTreca client = Client(port);
         Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secret" }, out _, out _));
         return client;
     }
@@ -84,9 +85,7 @@ public sealed class Server : IDisposable
     public KGnTreca Stalled()
     {
         var relay = new Relay(Port);
-        var client = new KGnTreca();
-        client.Set_Appserver("localhost:" + relay.Port, "KGnTreca");
-        Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secret" }, out _, out _));
+        KGnTreca client = LoggedIn(relay.Port);
         var channel = (IContextChannel)typeof(KGnTreca).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
         channel.OperationTimeout = TimeSpan.FromSeconds(1);
         relay.Stall();
