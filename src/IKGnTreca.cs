@@ -13,7 +13,7 @@ namespace KGnTrecaBD
         /// <summary>
         /// Must be called first; it creates the service channel every other member uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string serverAddress, string serviceName);
 
 
         /// <summary>

@@ -35,8 +35,8 @@ namespace KGnTrecaBD
         /// Endpoint values from the last Set_Appserver call, reused to rebuild the channel on
         /// reconnect.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_serverAddress;
+        private string g_serviceName;
 
         public KGnTreca()
         {
@@ -50,7 +50,7 @@ namespace KGnTrecaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_serverAddress, g_serviceName);
             // ProgramLogin returns 0, not an exception, on connection or timeout failure, so a
             // second drop here goes unnoticed and the retry that follows fails on its own.
             int result = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
@@ -63,14 +63,14 @@ namespace KGnTrecaBD
         /// Must be called before any other member; until then com is null. The old channel is
         /// aborted and replaced.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string serverAddress, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_serverAddress = serverAddress;
+            g_serviceName = serviceName;
 
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnTrecaWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKGnTrecaWCF>(serverAddress, serviceName).Channel;
         }
 
         #region MIDAS
