@@ -347,9 +347,9 @@ namespace KGnTrecaBD
                 // p_data_in must be an object[]; anything else becomes a COMException through the
                 // last catch.
                 object[] vParametersIn = (object[])p_data_in;
-                object[] refParams; 
-                int result = com.ProgramLogin(vParametersIn, out refParams, out p_txtError);
-                p_data_out = (object[])refParams;
+                object[] dataOut;
+                int result = com.ProgramLogin(vParametersIn, out dataOut, out p_txtError);
+                p_data_out = dataOut;
                 return result;
             }
             catch (FaultException e)
@@ -396,9 +396,9 @@ namespace KGnTrecaBD
 
             try
             {
-                object[] refParams;
-                int result = com.Generic(param, out refParams);
-                pDataOUT = (object[])refParams;
+                object[] dataOut;
+                int result = com.Generic(param, out dataOut);
+                pDataOUT = dataOut;
                 return result;
 
             }
